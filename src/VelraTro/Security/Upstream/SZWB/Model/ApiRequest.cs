@@ -151,8 +151,8 @@ namespace VelraTro.Security.Upstream.SZWB.Model
                     string body = Body.HasVal() ? JsonConvert.SerializeObject(Body) : "{}";
                     IDictionary<string, string> param = new SortedDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                     param.Add("api_key", ApiKey);
-                    param.Add("project_code=", ProjectCode);
-                    param.Add("eng_code=", EngineeringCode);
+                    param.Add("project_code", ProjectCode);
+                    param.Add("eng_code", EngineeringCode);
                     param.Add("api_version", ApiVersion);
                     param.Add("timestamp", Timestamp);
                     param.Add("body", body);

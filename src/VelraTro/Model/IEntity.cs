@@ -1,0 +1,9 @@
+namespace VelraTro.Model
+{
+    /// <summary>
+    /// A plain data object.
+    /// </summary>
+    public interface IEntity
+    {
+    }
+}

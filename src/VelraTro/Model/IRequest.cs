@@ -1,0 +1,9 @@
+namespace VelraTro.Model
+{
+    /// <summary>
+    /// A request sent to or received from another system.
+    /// </summary>
+    public interface IRequest
+    {
+    }
+}
