@@ -84,7 +84,7 @@ namespace VelraTro.Security.Upstream.SZWB
                     PlateNumber = request.License,
                     Direction = request.InOrOut % 2,
                     Color = GetColor(request.Color),
-                    GatewayNo = ((BasePushDeviceRequest)request).Channel,
+                    GatewayNo = request.Channel,
                     RegionNo = region.RegionNo,
                     RegionType = region.RegionType,
                     RegionName = string.Empty,

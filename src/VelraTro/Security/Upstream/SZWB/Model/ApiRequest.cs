@@ -86,7 +86,7 @@ namespace VelraTro.Security.Upstream.SZWB.Model
         /// </summary>
         protected string GetMD5Code(string strObj)
         {
-            byte[] data = System.Text.Encoding.UTF8.GetBytes(strObj);
+            byte[] data = Encoding.UTF8.GetBytes(strObj);
             byte[] cipherBytes = null;
             using (MD5 md5Hash = MD5.Create())
             {
