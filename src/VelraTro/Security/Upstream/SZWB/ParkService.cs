@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using VelraTro.Model;
 using VelraTro.Security.Model;
 using VelraTro.Security.Upstream.SZWB.Model;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.ComponentModel;
 
@@ -32,7 +31,6 @@ namespace VelraTro.Security.Upstream.SZWB
         private readonly IHttpClientFactory _clientFactory;
         private readonly IServiceProvider _service;
         private readonly ILogger _logger;
-        private readonly Regex _regex;
         private readonly IHostingEnvironment _env;
 
         public ParkService(IHttpClientFactory clientFactory, IServiceProvider service, IHostingEnvironment env, ILogger<ParkService> logger)
@@ -41,7 +39,6 @@ namespace VelraTro.Security.Upstream.SZWB
             _clientFactory = clientFactory;
             _service = service;
             _logger = logger;
-            _regex = new Regex(@"(?<RegionType>\d+)\s*,\s*(?<RegionNo>\w+)\s*:\s*(?<EngineeringCode>\w+)\s*@\s*(?<ProjectCode>\w+)");
         }
 
         /// <summary>
