@@ -57,8 +57,8 @@ namespace VelraTro.Security.Upstream.SZWB.Model
                     param.Add("api_version", ApiVersion);
                     param.Add("timestamp", Timestamp);
                     param.Add("body", "{}");
-                    string md5 = string.Join("", param.Select(item => $"{item.Key}{item.Value}"));
-                    _signature = GetMD5Code(md5);
+                    string text = string.Join("", param.Select(item => $"{item.Key}{item.Value}"));
+                    _signature = GetMD5Code(text);
                 }
                 return _signature;
             }
@@ -84,48 +84,48 @@ namespace VelraTro.Security.Upstream.SZWB.Model
         /// <summary>
         /// Hex MD5 of the UTF-8 bytes, always 32 characters for the 16-byte hash.
         /// </summary>
-        protected string GetMD5Code(string strObj)
+        protected string GetMD5Code(string text)
         {
-            byte[] data = Encoding.UTF8.GetBytes(strObj);
-            byte[] cipherBytes = null;
+            byte[] data = Encoding.UTF8.GetBytes(text);
+            byte[] hash = null;
             using (MD5 md5Hash = MD5.Create())
             {
-                cipherBytes = md5Hash.ComputeHash(data);
+                hash = md5Hash.ComputeHash(data);
             }
 
-            if (cipherBytes == null || cipherBytes.Length == 0)
+            if (hash == null || hash.Length == 0)
             {
                 throw new Exception("MD5 加密时异常");
             }
 
-            return ByteToString(cipherBytes);
+            return BytesToHex(hash);
         }
 
-        private string ByteToString(byte[] bByte)
+        private string BytesToHex(byte[] bytes)
         {
             StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < bByte.Length; i++)
+            for (int i = 0; i < bytes.Length; i++)
             {
-                sb.Append(byteToArrayString(bByte[i]));
+                sb.Append(ByteToHex(bytes[i]));
             }
 
             return sb.ToString();
         }
 
-        private static readonly string[] strDigits = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "A", "B", "C", "D", "E", "F" };
+        private static readonly string[] _hexDigits = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "A", "B", "C", "D", "E", "F" };
         /// <summary>
         /// Two uppercase hex digits, e.g. 60 gives 60/16 = 3 and 60%16 = 12, so "3C".
         /// </summary>
-        private string byteToArrayString(byte bByte)
+        private string ByteToHex(byte value)
         {
-            int iRet = bByte;
+            int iRet = value;
             if (iRet < 0)
             {
                 iRet += 256;
             }
-            int iD1 = iRet / 16;
-            int iD2 = iRet % 16;
-            return strDigits[iD1] + strDigits[iD2];
+            int high = iRet / 16;
+            int low = iRet % 16;
+            return _hexDigits[high] + _hexDigits[low];
         }
 
     }
@@ -156,8 +156,8 @@ namespace VelraTro.Security.Upstream.SZWB.Model
                     param.Add("api_version", ApiVersion);
                     param.Add("timestamp", Timestamp);
                     param.Add("body", body);
-                    string md5 = string.Join("", param.Select(item => $"{item.Key}{item.Value}"));
-                    _signature = GetMD5Code(md5).ToUpper();
+                    string text = string.Join("", param.Select(item => $"{item.Key}{item.Value}"));
+                    _signature = GetMD5Code(text).ToUpper();
                 }
                 return _signature;
             }
