@@ -118,13 +118,8 @@ namespace VelraTro.Security.Upstream.SZWB.Model
         /// </summary>
         private string ByteToHex(byte value)
         {
-            int iRet = value;
-            if (iRet < 0)
-            {
-                iRet += 256;
-            }
-            int high = iRet / 16;
-            int low = iRet % 16;
+            int high = value / 16;
+            int low = value % 16;
             return _hexDigits[high] + _hexDigits[low];
         }
 
