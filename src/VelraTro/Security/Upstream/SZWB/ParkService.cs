@@ -19,12 +19,12 @@ namespace VelraTro.Security.Upstream.SZWB
     /// 向市建筑工务署推送停车场车辆出入信息
     /// </summary>
     [Description("深圳市建筑工务署")]
-    [Provider("SZWB")]
+    [Provider(ProviderName)]
     public class ParkService : IUpstreamParkService, IUpstreamService, IDependency
     {
         /// <summary>
-        /// Name of the HttpClient used for both the photo uploads and the push, so any client
-        /// configuration registered under this name applies to both calls.
+        /// The provider's name, also that of the HttpClient used for both the photo uploads and
+        /// the push, so any client configuration registered under this name applies to both calls.
         /// </summary>
         internal const string ProviderName = "SZWB";
 
